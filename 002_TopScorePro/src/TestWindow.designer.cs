@@ -1,0 +1,11 @@
+using MonoMac.Foundation;
+
+namespace TopScorePro
+{
+	partial class TestWindow
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}
