@@ -186,10 +186,10 @@ namespace TopScorePro
 
             ReviewTableView.Activated += (sender, e) =>
             {
-                // The clicked row maps to question number row + 1. Setting m_sQuestionSQL back to
-                // the full list makes the jump search all questions in the section, not a filtered
-                // list.
-                if (ReviewTableView.ClickedRow > 0)
+                // The clicked row maps to question number row + 1; a click outside the rows gives
+                // -1 and does nothing. Setting m_sQuestionSQL back to the full list makes the jump
+                // search all questions in the section, not a filtered list.
+                if (ReviewTableView.ClickedRow >= 0)
                 {
                     ReviewButton.Hidden = false;
                     m_sQuestionSQL = m_sAllQuestionSQL;
