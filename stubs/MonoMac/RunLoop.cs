@@ -227,7 +227,8 @@ namespace MonoMac.AppKit
 
 		static string Label(NSObject o, string kind, string text)
 		{
-			return kind + (o.OutletName != null ? " " + o.OutletName : "") + (text != null ? " \"" + text + "\"" : "");
+			string name = o.OutletName ?? (o is NSControl ? ((NSControl)o).Cell.OutletName : null);
+			return kind + (name != null ? " " + name : "") + (text != null ? " \"" + text + "\"" : "");
 		}
 
 		/// <summary>Writes each visible control under view: name, text or title, state, cells.</summary>
@@ -263,7 +264,7 @@ namespace MonoMac.AppKit
 				var image = ((NSImageView)view).Image;
 				line = Label(view, "image", null) + " " + (image == null ? "(none)" : image.ToString());
 			}
-			else if (view is NSMatrix)
+			else if (view is NSMatrix && ((NSMatrix)view).Cells.Any(c => !c.Transparent))
 			{
 				line = Label(view, "matrix", null);
 				foreach (var cell in ((NSMatrix)view).Cells.Where(c => !c.Transparent))
