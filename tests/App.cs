@@ -124,6 +124,8 @@ namespace TopScorePro.Tests
 			return Start(commands, app =>
 			{
 				var test = new TestWindowController("DAT");
+				// Kept where the handler keeps it, for the test-time menu handlers.
+				typeof(AppDelegate).GetField("testWindowController", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(app, test);
 				test.StartTest();
 				test.Window.MakeKeyAndOrderFront(app);
 			});
@@ -147,6 +149,13 @@ namespace TopScorePro.Tests
 				process.WaitForExit();
 				return output;
 			}
+		}
+
+		/// <summary>What each `show` printed, in order.</summary>
+		public static string[] Shows(string output)
+		{
+			return output.Split(new[] { "> show\n" }, StringSplitOptions.None).Skip(1)
+				.Select(s => s.IndexOf("\n> ") < 0 ? s : s.Substring(0, s.IndexOf("\n> "))).ToArray();
 		}
 
 		public static string Repeat(string command, int times)
