@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Text.RegularExpressions;
 using AppLicLibrary;
 using Xunit;
 
@@ -19,8 +18,7 @@ namespace TopScorePro.Tests
 
 		CAppLicControl Licence()
 		{
-			var licence = new CAppLicControl { ApplicationCode = "TSPDAT", Path = m_App.MonoBundle };
-			return licence;
+			return new CAppLicControl { ApplicationCode = "TSPDAT", Path = m_App.MonoBundle };
 		}
 
 		[Fact]
@@ -84,9 +82,9 @@ namespace TopScorePro.Tests
 				"click UnlockHelpButton\nshow\nclick OkButton\nclick ExitButton\nNo\nOK\n");
 
 			Assert.Contains("[alert] TopScore Pro\n  Invalid License.", output);
-			var shows = Regex.Split(output, "> show\n");
-			Assert.Equal(shows[1].Substring(0, shows[1].IndexOf("> ")), shows[2].Substring(0, shows[2].IndexOf("> ")));
-			Assert.Contains("window \"Unlock Help\"", shows[3]);
+			var shows = App.Shows(output);
+			Assert.Equal(shows[0], shows[1]);
+			Assert.Contains("window \"Unlock Help\"", shows[2]);
 			Assert.NotEqual(1, Licence().GetLicenseStatus());
 		}
 

@@ -68,16 +68,13 @@ namespace MonoMac.Foundation
 
 	public class NSUrl : NSObject
 	{
-		public NSUrl(string path, bool isDir) { Path = path; IsDirectory = isDir; }
-		public string Path { get; private set; }
-		public bool IsDirectory { get; private set; }
+		public NSUrl(string path, bool isDir) { }
 	}
 
 	public class NSData : NSObject
 	{
 		internal byte[] Bytes;
 		public static NSData FromArray(byte[] buffer) { return new NSData { Bytes = (byte[])buffer.Clone() }; }
-		public ulong Length { get { return (ulong)Bytes.Length; } }
 	}
 
 	public class NSBundle : NSObject

@@ -10,17 +10,13 @@ namespace MonoMac.WebKit
 {
 	public class WebView : NSView
 	{
-		public WebView() { MainFrame = new WebFrame(this); TextSize = 1; }
+		public WebView() { MainFrame = new WebFrame(this); }
 		public WebView(NSCoder coder) : this() { }
 
 		public WebFrame MainFrame { get; private set; }
 		public DomDocument MainFrameDocument { get { return new DomDocument { TextContent = HtmlToText(MainFrame.Html) }; } }
-		internal double TextSize;
-
-		public void MakeTextSmaller(NSObject sender)
-		{
-			TextSize /= 1.2;
-		}
+		/// <summary>Nothing is drawn, so the text size does not show.</summary>
+		public void MakeTextSmaller(NSObject sender) { }
 
 		/// <summary>The text the HTML shows: block ends become line breaks, cells are set apart.</summary>
 		internal static string HtmlToText(string html)
@@ -40,7 +36,6 @@ namespace MonoMac.WebKit
 	public class WebFrame : NSObject
 	{
 		internal string Html = string.Empty;
-		internal NSUrl BaseUrl;
 
 		internal WebFrame(WebView view) { FrameView = new WebFrameView(view); }
 
@@ -49,7 +44,6 @@ namespace MonoMac.WebKit
 		public void LoadHtmlString(string htmlString, NSUrl baseUrl)
 		{
 			Html = htmlString ?? string.Empty;
-			BaseUrl = baseUrl;
 		}
 	}
 
