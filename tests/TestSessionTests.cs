@@ -16,6 +16,16 @@ namespace TopScorePro.Tests
 			m_App.Rows("UPDATE t_Options SET TestSelected='" + section + "', EnableTimer=" + (timer ? 1 : 0) + ", EnablePaceSetter=" + (pacer ? 1 : 0));
 		}
 
+		/// <summary>A second session runs on its own bundle: the first one's readers keep its database locked.</summary>
+		static string[] TakeTestInAnotherBundle(string section, string commands)
+		{
+			using (var other = new App())
+			{
+				other.Rows("UPDATE t_Options SET TestSelected='" + section + "'");
+				return App.Shows(other.TakeTest(commands));
+			}
+		}
+
 		string Answer(string section, int order)
 		{
 			return m_App.Scalar("SELECT Answer || '/' || CorrectlyAnswered FROM t_Questions WHERE TestSection='" + section + "' AND QuestionOrder=" + order).ToString();
@@ -87,12 +97,7 @@ namespace TopScorePro.Tests
 		{
 			Section("Chemistry");
 			var chemistry = App.Shows(m_App.TakeTest("click NextButton\nshow\nclick ExhibitButton\nshow\n"));
-			string[] reading;
-			using (var second = new App())
-			{
-				second.Rows("UPDATE t_Options SET TestSelected='Reading Comprehension'");
-				reading = App.Shows(second.TakeTest("click NextButton\nshow\nclick ExhibitButton\nshow\n"));
-			}
+			var reading = TakeTestInAnotherBundle("Reading Comprehension", "click NextButton\nshow\nclick ExhibitButton\nshow\n");
 
 			Assert.Contains("ExhibitInstructionsLabel \"(Click on the EXHIBIT button to view the Periodic Table of Elements)\"", chemistry[0]);
 			Assert.Contains("window \"Periodic Table\"\n  image PeriodicTable", chemistry[1]);
@@ -105,12 +110,7 @@ namespace TopScorePro.Tests
 		{
 			Section("Chemistry");
 			var chemistry = App.Shows(m_App.TakeTest("click NextButton\nshow\nmenu Question Number\ntype QuestionNumberTextBox 5\nclick GoButton\nshow\n"));
-			string[] organic;
-			using (var second = new App())
-			{
-				second.Rows("UPDATE t_Options SET TestSelected='Organic Chemistry'");
-				organic = App.Shows(second.TakeTest("click NextButton\nshow\n"));
-			}
+			var organic = TakeTestInAnotherBundle("Organic Chemistry", "click NextButton\nshow\n");
 
 			Assert.Contains("Question 1 of 30", chemistry[0]);
 			Assert.Contains("Question 5 of 30", chemistry[1]);
