@@ -66,7 +66,7 @@ namespace TopScorePro.Tests
 
 			foreach (var guide in new[] { "TSPTutorial.pdf", "Prepare4dat.pdf", "Gettingin2ds.pdf", "Study4dat.pdf", "prepareoat.rtf", "gettingin2os.rtf", "studyoat.rtf", "preparepcat.rtf", "gettingin2ps.rtf", "studypcat.rtf" })
 				Assert.True(File.Exists(Path.Combine(guides, guide)), guide);
-			Assert.True(File.Exists(Path.Combine(m_App.BundlePath, "Contents/Resources/Top Score Pro Study Stuff/carve/carving.html")));
+			Assert.True(File.Exists(Path.Combine(guides, "carve/carving.html")));
 			Assert.Contains("\nHelp\n", output);
 			Assert.DoesNotContain("Preparing for the DAT", output);
 		}

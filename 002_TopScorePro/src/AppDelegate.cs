@@ -316,7 +316,7 @@ namespace TopScorePro
 				CarvingGuideMenuItem.Activated += (sender, e) =>
 				{
 					// This path is built from the bundle root, not from m_sPathToHelpFiles.
-					System.Diagnostics.Process.Start (System.IO.Path.Combine(NSBundle.MainBundle.BundlePath, "Contents/Resources/Top Score Pro Study Stuff/carve/carving.html"));
+					System.Diagnostics.Process.Start (System.IO.Path.Combine(NSBundle.MainBundle.BundlePath, "Contents/Resources/TopScore Pro Study Stuff/carve/carving.html"));
 				};
 			}
 			
