@@ -1,5 +1,10 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using Mono.Data.Sqlite;
+using MonoMac.AppKit;
+using MonoMac.Foundation;
 using Xunit;
 
 namespace TopScorePro.Tests
@@ -145,6 +150,32 @@ namespace TopScorePro.Tests
 			Assert.Contains("Question 1 of 100", shows[0]);
 			Assert.DoesNotContain("QuestionNumberLabel", shows[1]);
 			Assert.Contains("image SectionImageView", shows[1]);
+
+			// When the last section's time runs out the test ends, and leaves no timer running.
+			TakeTestInAnotherBundle("Quantitative Reasoning", "click NextButton\nwait 2700\nOK\nOK\n");
+			var test = typeof(AppDelegate).GetField("testWindowController", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(NSApplication.SharedApplication.Delegate);
+			Assert.False(((NSTimer)typeof(TestWindowController).GetField("TestTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(test)).IsValid);
+		}
+
+		[Fact]
+		public void ReviewTableCellsFollowTheRowAskedForInAnyOrder()
+		{
+			using (var connection = new SqliteConnection("data source=" + Path.Combine(m_App.MonoBundle, "TopScoreProData.db")))
+			{
+				connection.Open();
+				m_App.Rows("UPDATE t_Questions SET Marked=1 WHERE TestSection='Biology' AND QuestionOrder=2");
+				var source = new ReviewViewDataSource(new SqliteCommand("SELECT * FROM t_Questions WHERE TestSection='Biology' ORDER BY QuestionOrder", connection).ExecuteReader(), 40);
+				var number = new NSTableColumn();
+				number.HeaderCell.StringValue = "Question Number";
+				var marked = new NSTableColumn();
+				marked.HeaderCell.StringValue = "Marked";
+
+				Assert.Equal("", source.ObjectValueForTableColumn(null, marked, 0).ToString());
+				Assert.Equal("3", source.ObjectValueForTableColumn(null, number, 2).ToString());
+				Assert.Equal("1", source.ObjectValueForTableColumn(null, number, 0).ToString());
+				Assert.Equal("✔", source.ObjectValueForTableColumn(null, marked, 1).ToString());
+				Assert.Equal("2", source.ObjectValueForTableColumn(null, number, 1).ToString());
+			}
 		}
 
 		[Fact]

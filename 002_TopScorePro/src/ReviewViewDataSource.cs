@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using MonoMac.Foundation;
 using MonoMac.AppKit;
 using Mono.Data.Sqlite;
@@ -15,10 +16,12 @@ namespace TopScorePro
         /// </summary>
         private SqliteDataReader m_Reader;
         private int m_iNumberOfRows;
+        // The values of each table row read so far, so that a row can be asked for again, or in
+        // any order, after the reader has moved past it.
+        private List<object[]> m_Rows = new List<object[]>();
         
         /// <summary>
-        /// Cells are served from the reader's current row in call order, not by the row index
-        /// passed in.
+        /// Cells are served by the row index passed in, from the rows read so far.
         /// </summary>
         public ReviewViewDataSource (SqliteDataReader reader, int iNumberOfRows)
         {
@@ -37,29 +40,25 @@ namespace TopScorePro
         {
             try 
             {
-                //Read to get data
-                if (col.HeaderCell.StringValue == "Question Number")
+                //Read to get data, up to the row asked for
+                while ((m_Rows.Count <= row) && m_Reader.Read())
                 {
-                    // Only the "Question Number" column moves to the next row, so that column must
-                    // be asked for first in each row.
-                    m_Reader.Read();
-                }
-
-                // Rows whose GeneralTopic is "Instructions" are skipped, so they never take up a
-                // table row.
-                while (m_Reader["GeneralTopic"].ToString() == "Instructions")
-                {
-                    m_Reader.Read();
+                    // Rows whose GeneralTopic is "Instructions" are skipped, so they never take up
+                    // a table row.
+                    if (m_Reader["GeneralTopic"].ToString() != "Instructions")
+                    {
+                        m_Rows.Add(new object[] { m_Reader["QuestionOrder"], m_Reader["Marked"], m_Reader["Answer"] });
+                    }
                 }
                 
                 switch (col.HeaderCell.StringValue)
                 {
                     case "Question Number":
-                        return new NSString(m_Reader["QuestionOrder"].ToString());
+                        return new NSString(m_Rows[row][0].ToString());
                     case "Marked":
-                        return new NSString(Convert.ToBoolean(m_Reader["Marked"]) ? "✔" : string.Empty);
+                        return new NSString(Convert.ToBoolean(m_Rows[row][1]) ? "✔" : string.Empty);
                     case "Answered":
-                        return new NSString(!string.IsNullOrEmpty(m_Reader["Answer"].ToString()) ? m_Reader["Answer"].ToString() : string.Empty);
+                        return new NSString(!string.IsNullOrEmpty(m_Rows[row][2].ToString()) ? m_Rows[row][2].ToString() : string.Empty);
                 }
                 return new NSString(string.Empty);
             } 

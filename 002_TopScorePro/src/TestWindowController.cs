@@ -1708,8 +1708,8 @@ namespace TopScorePro
 
         /// <summary>
         /// Called only after Timer_Tick has invalidated TestTimer. It moves to the next session
-        /// component and then schedules a fresh timer, because an invalidated NSTimer cannot be
-        /// restarted.
+        /// component and then, while the session goes on, schedules a fresh timer, because an
+        /// invalidated NSTimer cannot be restarted.
         /// </summary>
         private void TimeoutNextComponent()
         {
@@ -1720,9 +1720,10 @@ namespace TopScorePro
                 m_iSessionComponent++;
                 DoSessionComponent();
 
-                // The new timer is created only when timing is on. For an untimed test the old
-                // timer stays invalidated.
-                if (m_bTimerEnabled)
+                // The new timer is created only when timing is on and the session goes on. For an
+                // untimed test, or once "End" has closed the window, the old timer stays
+                // invalidated.
+                if (m_bTimerEnabled && (m_arrSession[m_iSessionComponent] != "End"))
                 {
                     TestTimer = NSTimer.CreateRepeatingScheduledTimer(1, () => Timer_Tick());
                 }
