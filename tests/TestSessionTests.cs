@@ -43,7 +43,8 @@ namespace TopScorePro.Tests
 			var shows = App.Shows(m_App.TakeTest("show\nclick NextButton\nclick TextOptionC\nclick NextButton\nkey B\nclick NextButton\n" +
 				"click PreviousButton\nshow\nkey M\nclick NextButton\nclick TextOptionA\nkey N\n" + App.Repeat("click NextButton", 37) +
 				"show\nclick ReviewMarkedButton\nshow\nclick ReviewButton\nclick ReviewUnansweredButton\nshow\nclick ReviewButton\n" +
-				"row ReviewTableView 0\nshow\nclick ReviewButton\nrow ReviewTableView 2\nshow\n"));
+				"row ReviewTableView 0\nshow\nclick ReviewButton\nrow ReviewTableView 2\nshow\n" +
+				"click ReviewButton\nclick ReviewUnansweredButton\nclick TextOptionA\nclick NextButton\nclick NextButton\nclick PreviousButton\nshow\n"));
 
 			Assert.Contains("This part contains 40 questions", shows[0]);
 			Assert.Contains("QuestionNumberLabel \"Question 2 of 40\"", shows[1]);
@@ -60,10 +61,13 @@ namespace TopScorePro.Tests
 			Assert.Contains("Question 1 of 40", shows[5]);
 			Assert.Contains("radio TextOptionC \"C\" [on]", shows[5]);
 			Assert.Contains("Question 3 of 40", shows[6]);
+			// Question 4, answered in Review Incomplete, leaves that list; Previous from 6 goes to 5.
+			Assert.Contains("Question 5 of 40", shows[7]);
 			Assert.Equal("C/1", Answer("Biology", 1));
 			Assert.Equal("B/1", Answer("Biology", 2));
 			Assert.Equal("A/0", Answer("Biology", 3));
-			Assert.Equal("/0", Answer("Biology", 4));
+			Assert.Equal("A/0", Answer("Biology", 4));
+			Assert.Equal("/0", Answer("Biology", 5));
 		}
 
 		[Fact]

@@ -1978,9 +1978,9 @@ namespace TopScorePro
         }
 
         /// <summary>
-        /// Previous cannot step the reader back. It reopens the same query and reads forward one
-        /// row less than before. For example, with m_iRecordCounter 5 it reads 4 rows and lands on
-        /// the fourth.
+        /// Previous cannot step the reader back. It reopens the same query and reads forward to the
+        /// row just before the current one. For example, on the fifth row of a list that has not
+        /// changed it reads 4 rows and lands on the fourth.
         /// </summary>
         private void PreviousButton_Click(object sender, EventArgs e)
         {
@@ -1989,9 +1989,23 @@ namespace TopScorePro
                 UpdateQuestionTime();
                 CheckAnswer();
 
+                // A review list drops a question once it is answered or unmarked, so the rows still
+                // before the current one in the list's order (TestSection, then QuestionOrder) are
+                // counted anew rather than taken from m_iRecordCounter.
+                string sSection = m_Reader["TestSection"].ToString();
+                int iOrder = Convert.ToInt32(m_Reader["QuestionOrder"]);
+                int iRowsBefore = 0;
+                SqliteDataReader reader = m_database.GetReader(m_sQuestionSQL);
+                while (reader.Read() && ((string.CompareOrdinal(reader["TestSection"].ToString(), sSection) < 0) ||
+                    ((reader["TestSection"].ToString() == sSection) && (Convert.ToInt32(reader["QuestionOrder"]) < iOrder))))
+                {
+                    iRowsBefore++;
+                }
+                reader.Close();
+
                 // On the first row there is nothing before it, so only the answer and time are
                 // saved.
-                if (m_iRecordCounter > 1)
+                if (iRowsBefore > 0)
                 {
                     UpdateQuestionTime();
                     CheckAnswer();
@@ -1999,7 +2013,7 @@ namespace TopScorePro
                     m_Reader.Close();
                     m_Reader = m_database.GetReader(m_sQuestionSQL);
                     
-                    m_iRecordCounter--;
+                    m_iRecordCounter = iRowsBefore;
                     for (int i = 0; i < m_iRecordCounter; i++)
                     {
                         m_Reader.Read();
