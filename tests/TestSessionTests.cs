@@ -74,12 +74,13 @@ namespace TopScorePro.Tests
 		public void GoToQuestionTakesANumberAndRefusesTextOrANumberPastTheLast()
 		{
 			Section("Biology");
-			var output = m_App.TakeTest("click NextButton\nmenu Question Number\ntype QuestionNumberTextBox abc\nclick GoButton\nOK\n" +
+			var output = m_App.TakeTest("click NextButton\nclick TextOptionC\nmenu Question Number\ntype QuestionNumberTextBox abc\nclick GoButton\nOK\n" +
 				"type QuestionNumberTextBox 41\nclick GoButton\nOK\nmenu Question Number\ntype QuestionNumberTextBox 12\nclick GoButton\nshow\n");
 
 			Assert.Contains("[alert] Error!\n  Not a number!", output);
 			Assert.Contains("[alert] TopScore Pro\n  Invalid question number.", output);
 			Assert.Contains("Question 12 of 40", App.Shows(output)[0]);
+			Assert.Equal("C/1", Answer("Biology", 1));
 		}
 
 		[Fact]
@@ -216,7 +217,7 @@ namespace TopScorePro.Tests
 		{
 			Section("Biology");
 			var output = m_App.TakeTest("click NextButton\nclick TextOptionC\nclick NextButton\nmenu Print\nmenu Stop Test\nCancel\nwindows\n" +
-				"menu Stop Test\nOk\nwindows\nmenus\n");
+				"click TextOptionB\nmenu Stop Test\nOk\nwindows\nmenus\n");
 
 			Assert.Contains("[print] window \"TopScore Pro® for the DAT\"", output);
 			Assert.Contains("no scores will be calculated for this Test Session", output);
@@ -224,6 +225,7 @@ namespace TopScorePro.Tests
 			Assert.DoesNotContain("(TestWindow)", output.Substring(output.LastIndexOf("> windows")));
 			Assert.Contains("\nUnlock\n", output.Substring(output.LastIndexOf("> menus")));
 			Assert.Equal("C/1", Answer("Biology", 1));
+			Assert.Equal("B/1", Answer("Biology", 2));
 			Assert.Equal(0L, m_App.Scalar("SELECT COUNT(*) FROM t_Scores"));
 		}
 	}

@@ -2094,8 +2094,8 @@ namespace TopScorePro
         }
 
         /// <summary>
-        /// Ending early saves the current question's time but not its current selection, and writes
-        /// no scores.
+        /// Ending early saves the current question's time and selection, as the warning promises,
+        /// and writes no scores.
         /// </summary>
         private bool EndTestQuestion()
         {
@@ -2104,6 +2104,7 @@ namespace TopScorePro
                 if (MessageBox.Show("WARNING: If you end your test session now, no scores will be calculated for this Test Session.\n\nHowever, your responses to each question will be saved.", "TopScore Pro", "OkCancel"))
                 {
                     UpdateQuestionTime();
+                    CheckAnswer();
                     EndTest();
 
                     return true;
@@ -2154,8 +2155,12 @@ namespace TopScorePro
                     throw new IndexOutOfRangeException();
                 }
 
+                // The time and choice on the current question are saved before the jump, as Next
+                // and Previous save them.
                 if (iQuestionNumber > 0)
                 {
+                    UpdateQuestionTime();
+                    CheckAnswer();
                     GoToQuestionNumber(iQuestionNumber);
                 }
             }
