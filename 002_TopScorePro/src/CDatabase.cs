@@ -64,11 +64,12 @@ namespace TopScorePro
         {
             try
             {
-                SqliteCommand cmd = new SqliteCommand(sSelect, Connection);
-
-                // ExecuteScalar returns the first column of the first row, or null when no rows
-                // match; a SQLite error also returns null after an alert.
-                return cmd.ExecuteScalar();
+                using (SqliteCommand cmd = new SqliteCommand(sSelect, Connection))
+                {
+                    // ExecuteScalar returns the first column of the first row, or null when no
+                    // rows match; a SQLite error also returns null after an alert.
+                    return cmd.ExecuteScalar();
+                }
             }
             catch (SqliteException ex) { MessageBox.Show(ex.Message.ToString(), "CDatabase::GetValue"); return null; }
         }
@@ -77,10 +78,13 @@ namespace TopScorePro
         {
             try
             {
-                SqliteCommand cmd = new SqliteCommand(sSelect, Connection);
-                // The caller owns the returned reader and must close it; it comes back null after
-                // an error alert.
-                return cmd.ExecuteReader();
+                using (SqliteCommand cmd = new SqliteCommand(sSelect, Connection))
+                {
+                    // The caller owns the returned reader and must close it; it comes back null
+                    // after an error alert. Disposing the command while its reader is open leaves
+                    // the command to be released when the reader closes.
+                    return cmd.ExecuteReader();
+                }
             }
             catch (SqliteException ex) { MessageBox.Show(ex.Message.ToString(), "CDatabase::GetValue"); return null; }
         }
@@ -89,17 +93,18 @@ namespace TopScorePro
         {
             try
             {
-                SqliteCommand cmd = new SqliteCommand(sSQL, Connection);
-
-                // Returns true only if at least one row changed, so zero rows affected and an
-                // error both give false.
-                if (cmd.ExecuteNonQuery() > 0)
+                using (SqliteCommand cmd = new SqliteCommand(sSQL, Connection))
                 {
-                    return true;
-                }
-                else
-                {
-                    return false;
+                    // Returns true only if at least one row changed, so zero rows affected and an
+                    // error both give false.
+                    if (cmd.ExecuteNonQuery() > 0)
+                    {
+                        return true;
+                    }
+                    else
+                    {
+                        return false;
+                    }
                 }
             }
             catch (SqliteException ex) { MessageBox.Show(ex.Message.ToString(), "CDatabase::ExecuteSQL"); return false; }
@@ -109,17 +114,19 @@ namespace TopScorePro
         {
             try
             {
-                SqliteCommand cmd = new SqliteCommand(sSQL, Connection);
-                // Parameters are bound by name, so values never become part of the SQL text.
-                if (parameters != null)
+                using (SqliteCommand cmd = new SqliteCommand(sSQL, Connection))
                 {
-                    foreach (SqliteParameter parameter in parameters)
+                    // Parameters are bound by name, so values never become part of the SQL text.
+                    if (parameters != null)
                     {
-                        cmd.Parameters.Add(parameter);
+                        foreach (SqliteParameter parameter in parameters)
+                        {
+                            cmd.Parameters.Add(parameter);
+                        }
                     }
-                }
 
-                return cmd.ExecuteNonQuery() > 0;
+                    return cmd.ExecuteNonQuery() > 0;
+                }
             }
             catch (SqliteException ex) { MessageBox.Show(ex.Message.ToString(), "CDatabase::ExecuteSQL"); return false; }
         }

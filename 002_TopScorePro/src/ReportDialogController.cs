@@ -166,6 +166,8 @@ namespace TopScorePro
 		//here we build a test report
 		private void TestReport()
 		{
+			CDatabase theDatabase = null;
+			SqliteDataReader theReader = null;
 			try
 			{
 				string sHTML = "<font face='Lucida Grande'><div align='center' style='font-size:11px'>Test Number: <b>" + m_iTestNumber + "</b>&nbsp;&nbsp;&nbsp;Section: <b>" + m_sTest + "</b></div>";
@@ -174,11 +176,11 @@ namespace TopScorePro
 				sHTML += "<tr><th>Number</th><th>Answer</th><th>Correct Answer</th><th>Correct?</th><th>Time to Answer</th><th>General Topic</th><th>Sub Topic</th></tr>";
 				
 				//handles all database connection
-				CDatabase theDatabase = new CDatabase();
+				theDatabase = new CDatabase();
 				
 				// Doubling single quotes keeps a section name such as "Reader's" from ending the
 				// SQL string literal; the Instructions rows are left out of the breakdown.
-				SqliteDataReader theReader = theDatabase.GetReader("Select * FROM t_questions WHERE TestNumber=" + m_iTestNumber + " AND TestSection='" + (m_sTest ?? string.Empty).Replace("'", "''") + "' AND GeneralTopic <> 'Instructions' ORDER BY QuestionOrder");
+				theReader = theDatabase.GetReader("Select * FROM t_questions WHERE TestNumber=" + m_iTestNumber + " AND TestSection='" + (m_sTest ?? string.Empty).Replace("'", "''") + "' AND GeneralTopic <> 'Instructions' ORDER BY QuestionOrder");
 				
 				while(theReader.Read())
 				{
@@ -208,15 +210,20 @@ namespace TopScorePro
 				ReportWebView.MakeTextSmaller(this);
 				
 				ReportWebView.MainFrame.LoadHtmlString(sHTML, new NSUrl(Path.Combine(NSBundle.MainBundle.BundlePath,"Contents/Resources"),true));
-				
-				theReader.Close();
-				theDatabase.Connection.Close();
-				theDatabase = null;
-				
 			}
 			catch(Exception ex)
 			{
 				MessageBox.Show(ex.Message, "Test Report Error");	
+			}
+			finally
+			{
+				// Closed whether or not the report was built, so a row that fails conversion
+				// leaves neither the reader nor the connection open.
+				if(theReader != null)
+					theReader.Close();
+				if(theDatabase != null)
+					theDatabase.Connection.Close();
+				theDatabase = null;
 			}
 		}
 		#endregion

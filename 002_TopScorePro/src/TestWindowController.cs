@@ -885,6 +885,7 @@ namespace TopScorePro
                                 iRawScore++;
                             }
                         }
+                        m_Reader.Close();
 
                         // The standard score is looked up by section name and raw score. When no
                         // row matches, it is stored as 0. For example, raw 30 in Biology uses the
