@@ -6,4 +6,4 @@ port=${LICENSE_SERVER_PORT:-18089}
 mono "$here/stubs/LicenseServer/bin/Debug/net48/LicenseServer.exe" "$port" </dev/null &
 server=$!
 trap 'kill $server 2>/dev/null' EXIT
-http_proxy="http://127.0.0.1:$port" mono "$here/002_TopScorePro/bin/TopScorePro.app/Contents/MonoBundle/TopScorePro.exe"
+http_proxy="http://127.0.0.1:$port" mono "$here/TopScorePro/bin/TopScorePro.app/Contents/MonoBundle/TopScorePro.exe"

@@ -24,7 +24,7 @@ namespace TopScorePro.Tests
 		public App()
 		{
 			BundlePath = Path.Combine(Path.GetTempPath(), "app-" + Guid.NewGuid().ToString("N"), "TopScorePro.app");
-			string built = Path.Combine(Root, "002_TopScorePro/bin/TopScorePro.app");
+			string built = Path.Combine(Root, "TopScorePro/bin/TopScorePro.app");
 			foreach (var file in Directory.GetFiles(built, "*", SearchOption.AllDirectories))
 			{
 				string target = BundlePath + file.Substring(built.Length);
@@ -33,7 +33,7 @@ namespace TopScorePro.Tests
 					File.Copy(file, target);
 			}
 			var sqlite = Process.Start(new ProcessStartInfo("sqlite3", "\"" + Database + "\"") { UseShellExecute = false, RedirectStandardInput = true });
-			sqlite.StandardInput.Write(File.ReadAllText(Path.Combine(Root, "002_TopScorePro/TopScoreProData.sql")));
+			sqlite.StandardInput.Write(File.ReadAllText(Path.Combine(Root, "TopScorePro/TopScoreProData.sql")));
 			sqlite.StandardInput.Close();
 			sqlite.WaitForExit();
 			Environment.SetEnvironmentVariable(NSBundle.BundlePathVariable, BundlePath);
@@ -172,7 +172,7 @@ namespace TopScorePro.Tests
 		static string FindRoot()
 		{
 			var dir = AppDomain.CurrentDomain.BaseDirectory;
-			while (!Directory.Exists(Path.Combine(dir, "002_TopScorePro")))
+			while (!Directory.Exists(Path.Combine(dir, "TopScorePro")))
 				dir = Path.GetDirectoryName(dir.TrimEnd('/'));
 			return dir;
 		}
