@@ -89,7 +89,7 @@ namespace TopScorePro
 			ResumeTimerMenuItem.Enabled = bEnabled;
 		}
 		
-		public void DiablePaceSetterMenuItemEnabled(Boolean bEnabled)
+		public void DisablePaceSetterMenuItemEnabled(Boolean bEnabled)
 		{
 			DisablePaceSetterMenuItem.Enabled = bEnabled;
 		}

@@ -318,7 +318,7 @@ namespace TopScorePro
                 TimerLabel.Hidden = !m_bTimerEnabled;
                 PacerImage.Hidden = !m_bPacerEnabled;
                 PacerQuestionLabel.Hidden = !m_bPacerEnabled;
-                app.DiablePaceSetterMenuItemEnabled(m_bPacerEnabled);
+                app.DisablePaceSetterMenuItemEnabled(m_bPacerEnabled);
                 app.EnablePaceSetterMenuItemEnabled(!m_bPacerEnabled);
 
                 m_iTestNumber = Convert.ToInt16(reader["TestNumber"]);
@@ -1771,7 +1771,7 @@ namespace TopScorePro
 
                 PacerImage.Hidden = true;
                 PacerQuestionLabel.Hidden = true;
-                app.DiablePaceSetterMenuItemEnabled(false);
+                app.DisablePaceSetterMenuItemEnabled(false);
                 app.EnablePaceSetterMenuItemEnabled(true);
             }
             catch (Exception ex)
@@ -1788,7 +1788,7 @@ namespace TopScorePro
 
                 PacerImage.Hidden = false;
                 PacerQuestionLabel.Hidden = false;
-                app.DiablePaceSetterMenuItemEnabled(true);
+                app.DisablePaceSetterMenuItemEnabled(true);
                 app.EnablePaceSetterMenuItemEnabled(false);
             }
             catch (Exception ex)
