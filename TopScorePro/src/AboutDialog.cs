@@ -98,12 +98,12 @@ namespace TopScorePro
 			// support text in TechSupportController.
 			TestType.StringValue = db.GetValue ("SELECT TestType FROM t_System").ToString ();
 			TechSupportButton.Activated += ((object sender, EventArgs e) => {
-				TechSupportController tsdc = new TechSupportController (TestType.StringValue);
+				TechSupportController techSupportController = new TechSupportController (TestType.StringValue);
 				// Blocks until that dialog calls StopModal, then closes and disposes it, so each
 				// click gets a new controller.
-				NSApplication.SharedApplication.RunModalForWindow (tsdc.Window);
-				tsdc.Close ();
-				tsdc.Dispose ();
+				NSApplication.SharedApplication.RunModalForWindow (techSupportController.Window);
+				techSupportController.Close ();
+				techSupportController.Dispose ();
 			});
 			
 			Window.Delegate = new AboutDialogDelegate ();

@@ -146,10 +146,10 @@ namespace TopScorePro
 			if(UnlockMenuItemClick != null) {
 				UnlockMenuItemClick.Activated += (sender, e) =>
 				{
-					UnlockController options = new UnlockController(ref m_AppLic, m_sTestType);
-					NSApplication.SharedApplication.RunModalForWindow (options.Window);
-					options.Close();
-					options.Dispose();
+					UnlockController unlockController = new UnlockController(ref m_AppLic, m_sTestType);
+					NSApplication.SharedApplication.RunModalForWindow (unlockController.Window);
+					unlockController.Close();
+					unlockController.Dispose();
 					// Menus are refreshed from the licence status after the dialog, so a new
 					// unlock takes effect at once.
 					EnableMenus(m_AppLic.GetLicenseStatus() == 1);
@@ -164,10 +164,10 @@ namespace TopScorePro
 			if(AboutMenuItem != null) {
 				AboutMenuItem.Activated += (sender, e) =>
 				{
-					AboutDialogController options = new AboutDialogController();
-					NSApplication.SharedApplication.RunModalForWindow (options.Window);
-					options.Close();
-					options.Dispose();
+					AboutDialogController aboutDialogController = new AboutDialogController();
+					NSApplication.SharedApplication.RunModalForWindow (aboutDialogController.Window);
+					aboutDialogController.Close();
+					aboutDialogController.Dispose();
 				};
 			}
 			if(DisablePaceSetterMenuItem != null) {
@@ -203,10 +203,10 @@ namespace TopScorePro
 			if(ReportTestDetailsMenuItem != null) {
 				ReportTestDetailsMenuItem.Activated += (sender, e) =>
 				{
-					SelectReportDialogController options = new SelectReportDialogController();
-					NSApplication.SharedApplication.RunModalForWindow (options.Window);
-					options.Close();
-					options.Dispose();
+					SelectReportDialogController selectReportDialogController = new SelectReportDialogController();
+					NSApplication.SharedApplication.RunModalForWindow (selectReportDialogController.Window);
+					selectReportDialogController.Close();
+					selectReportDialogController.Dispose();
 				};
 			}
 			if(ReportScoreSummaryMenuItem != null) {
@@ -214,8 +214,8 @@ namespace TopScorePro
 				{
 					// Non-modal, unlike the other report dialog. It stays open alongside the main
 					// window.
-					ReportDialogController options = new ReportDialogController();
-					options.Window.MakeKeyAndOrderFront(this);
+					ReportDialogController reportDialogController = new ReportDialogController();
+					reportDialogController.Window.MakeKeyAndOrderFront(this);
 				};
 			}
 

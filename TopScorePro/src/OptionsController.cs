@@ -58,9 +58,9 @@ namespace TopScorePro
 		private void TestSelectedCombo_SelectedIndexChanged(object sender, EventArgs e)
 		{
 			CDatabase objCDatabase = new CDatabase();
-			string sTimeAllotted;
-			sTimeAllotted = "Select TimeAllotted From lt_Tests Where TestSection='" + (TestSelectedCombo.TitleOfSelectedItem ?? "").Replace("'", "''") + "';";
-			GetTimeAllottedFormatRight(objCDatabase.GetValue(sTimeAllotted).ToString());
+			string sSQL;
+			sSQL = "Select TimeAllotted From lt_Tests Where TestSection='" + (TestSelectedCombo.TitleOfSelectedItem ?? "").Replace("'", "''") + "';";
+			GetTimeAllottedFormatRight(objCDatabase.GetValue(sSQL).ToString());
 			objCDatabase = null;
 		}
 
@@ -143,16 +143,16 @@ namespace TopScorePro
 					sSQL += "0";
 				// The hours and minutes are added to a fixed base date, and only the time of day
 				// goes into the statement.
-				DateTime dtTemp = new DateTime(1899, 12, 30);
+				DateTime dtTimeAllotted = new DateTime(1899, 12, 30);
 					// The time is read by position: one hour digit at index 0 and two minute
 					// digits at index 2. For example "1:35" becomes 1 hour 35 minutes. An entry
 					// such as "10:00" or "1:5" is read wrongly or throws, and then the catch shows
 					// the error and nothing is saved.
-					dtTemp = dtTemp.AddHours(Convert.ToDouble(TimeTextBox.StringValue.Substring(0,1)));
-					dtTemp = dtTemp.AddMinutes(Convert.ToDouble(TimeTextBox.StringValue.Substring(2,2)));
+					dtTimeAllotted = dtTimeAllotted.AddHours(Convert.ToDouble(TimeTextBox.StringValue.Substring(0,1)));
+					dtTimeAllotted = dtTimeAllotted.AddMinutes(Convert.ToDouble(TimeTextBox.StringValue.Substring(2,2)));
 				// Single quotes are doubled so that a title containing an apostrophe stays inside
 				// its SQL string literal. A missing selection is stored as an empty string.
-				sSQL += ", TestSelected='" + (TestSelectedCombo.TitleOfSelectedItem ?? "").Replace("'", "''") + "', TimeAllotted='" + dtTemp.TimeOfDay + "', TestNumber='" + (TestNumberCombo.TitleOfSelectedItem ?? "").Replace("'", "''") + "', EnablePaceSetter=";
+				sSQL += ", TestSelected='" + (TestSelectedCombo.TitleOfSelectedItem ?? "").Replace("'", "''") + "', TimeAllotted='" + dtTimeAllotted.TimeOfDay + "', TestNumber='" + (TestNumberCombo.TitleOfSelectedItem ?? "").Replace("'", "''") + "', EnablePaceSetter=";
 				if (PaceSetterCheckBox.State == AppKit.NSCellStateValue.On)
 					sSQL += "1";
 				else

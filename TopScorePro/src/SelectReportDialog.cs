@@ -101,8 +101,8 @@ namespace TopScorePro
 			RunReportButton.Activated += ((object sender, EventArgs e) => {
 				// The test number must fit in a short; a non-numeric title or no selection makes
 				// Convert throw.
-				ReportDialogController r = new ReportDialogController ((int)Convert.ToInt16 (TestNumberCombo.TitleOfSelectedItem), TestSectionCombo.TitleOfSelectedItem);
-				r.Window.MakeKeyAndOrderFront (this);
+				ReportDialogController reportDialogController = new ReportDialogController ((int)Convert.ToInt16 (TestNumberCombo.TitleOfSelectedItem), TestSectionCombo.TitleOfSelectedItem);
+				reportDialogController.Window.MakeKeyAndOrderFront (this);
 				// The report window stays open after this dialog's modal loop ends.
 				NSApplication.SharedApplication.StopModal ();
 			});

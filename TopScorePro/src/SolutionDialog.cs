@@ -39,9 +39,9 @@ namespace TopScorePro
 	{
 		private NSWindowController m_NextWindow;
 		
-		public SolutionWindowDelegate (NSWindowController c)
+		public SolutionWindowDelegate (NSWindowController nextWindow)
 		{
-			m_NextWindow = c;
+			m_NextWindow = nextWindow;
 		}
 		
 		public override void WillClose (NSNotification notification)
@@ -103,9 +103,9 @@ namespace TopScorePro
 		/// Stores everything the dialog shows, then refreshes the labels. Call this before the
 		/// window loads so AwakeFromNib hands the right window to the close delegate.
 		/// </summary>
-		public void SetSolution (NSWindowController nswc, string sTestNumber, string sQuestionNumber, string sSection, string sAnswer, int iCorrect, DateTime dtTimeSpent, string sTopic, string sSubTopic, string sSolutionText)
+		public void SetSolution (NSWindowController nextWindow, string sTestNumber, string sQuestionNumber, string sSection, string sAnswer, int iCorrect, DateTime dtTimeSpent, string sTopic, string sSubTopic, string sSolutionText)
 		{
-			m_NextWindow = nswc;
+			m_NextWindow = nextWindow;
 			m_sTestNumber = sTestNumber;
 			m_sQuestionNumber = sQuestionNumber;
 			m_sSection = sSection;

@@ -688,7 +688,7 @@ namespace TopScorePro
 
                 string[] sSectionArray = new string[8];
                 int iCount = 0;
-                int iMathCount = 0; int iMathMax = 0;
+                int iAveragedSections = 0;
 
                 string sSQL;
                 string sTimeStamp;
@@ -748,12 +748,12 @@ namespace TopScorePro
                         // iCount is how many entries of sSectionArray are scored. The array holds
                         // 8, the most any list uses (DAT and OAT).
                         iCount = 8;
-                        // iMathMax is the number of standard scores averaged into Academic
-                        // Average, and it must match the sections summed at "Academic Average".
-                        // DAT sums Biology, Chemistry, Organic Chemistry, Reading Comprehension
-                        // and Quantitative Reasoning, which is 5; Perceptual Ability is scored but
-                        // not averaged. CDAT gives 3 and OAT and PCAT give 6.
-                        iMathMax = 5;
+                        // iAveragedSections is the number of standard scores averaged into
+                        // Academic Average, and it must match the sections summed at "Academic
+                        // Average". DAT sums Biology, Chemistry, Organic Chemistry, Reading
+                        // Comprehension and Quantitative Reasoning, which is 5; Perceptual Ability
+                        // is scored but not averaged. CDAT gives 3 and OAT and PCAT give 6.
+                        iAveragedSections = 5;
                     }
                     else if (m_sTestType == "CDAT")
                     {
@@ -764,7 +764,7 @@ namespace TopScorePro
                         sSectionArray[4] = "Reading Comprehension";
                         sSectionArray[5] = "Academic Average";
                         iCount = 6;
-                        iMathMax = 3;
+                        iAveragedSections = 3;
                     }
                     else if (m_sTestType == "OAT")
                     {
@@ -777,7 +777,7 @@ namespace TopScorePro
                         sSectionArray[6] = "Quantitative Reasoning";
                         sSectionArray[7] = "Academic Average";
                         iCount = 8;
-                        iMathMax = 6;
+                        iAveragedSections = 6;
                     }
                     else if (m_sTestType == "PCAT")
                     {
@@ -789,7 +789,7 @@ namespace TopScorePro
                         sSectionArray[5] = "Quantitative Reasoning";
                         sSectionArray[6] = "Academic Average";
                         iCount = 7;
-                        iMathMax = 6;
+                        iAveragedSections = 6;
                     }
                 }
                 else
@@ -891,15 +891,15 @@ namespace TopScorePro
                         // row matches, it is stored as 0. For example, raw 30 in Biology uses the
                         // Biology row whose RawScore is 30.
                         sSQL = "SELECT StandardScore FROM lt_StandardScores WHERE (TestSection='" + EscapeSqlText(sSectionArray[i]) + "' AND RawScore=" + iRawScore + ")";
-                        object oTemp = m_database.GetValue(sSQL);
+                        object oStandardScore = m_database.GetValue(sSQL);
 
-                        if (oTemp == null)
+                        if (oStandardScore == null)
                         {
                             iStandardScore = 0;
                         }
                         else
                         {
-                            iStandardScore = Convert.ToInt16(oTemp);
+                            iStandardScore = Convert.ToInt16(oStandardScore);
                         }
 
                         // Questions with no answer count as wrong here, because this is everything
@@ -957,7 +957,7 @@ namespace TopScorePro
                             // standard scores 20, 19, 21, 18 and 22 sum to 100, and 100 / 5 gives
                             // 20. Sections the test does not have are still 0 and add nothing.
                             iAcademicAverage = (iBiologyStandardScore + iChemistryStandardScore + iOrganicChemistryStandardScore
-                                                + iReadCompStandardScore + iQuantStandardScore + iPhysicsStandardScore + iVerbalStandardScore) / iMathMax;
+                                                + iReadCompStandardScore + iQuantStandardScore + iPhysicsStandardScore + iVerbalStandardScore) / iAveragedSections;
 
                             iStandardScore = iAcademicAverage;
                             iRawScore = iBiologyRawScore + iChemistryRawScore + iOrganicChemistryRawScore
@@ -1956,21 +1956,21 @@ namespace TopScorePro
         {
             try
             {
-                string sTemp = string.Empty;
+                string sSQL = string.Empty;
 
                 if (!MarkedLabel.Hidden)
                 {
-                    sTemp = "UPDATE t_Questions SET Marked=0 WHERE UniqueID=" + m_Reader["tUniqueID"];
+                    sSQL = "UPDATE t_Questions SET Marked=0 WHERE UniqueID=" + m_Reader["tUniqueID"];
                     MarkedLabel.Hidden = true;
                     MarkButton.Title = "Mark";
                 }
                 else
                 {
-                    sTemp = "UPDATE t_Questions SET Marked=1 WHERE UniqueID=" + m_Reader["tUniqueID"];
+                    sSQL = "UPDATE t_Questions SET Marked=1 WHERE UniqueID=" + m_Reader["tUniqueID"];
                     MarkedLabel.Hidden = false;
                     MarkButton.Title = "Unmark";
                 }
-                m_database.ExecuteSQL(sTemp);
+                m_database.ExecuteSQL(sSQL);
             }
             catch (Exception ex)
             {
@@ -2180,30 +2180,30 @@ namespace TopScorePro
         /// </summary>
         private int GetActualQuestionNumber()
         {
-            int iTemp = 0;
+            int iQuestionNumber = 0;
 
             try
             {
-                iTemp = Convert.ToInt16(m_Reader["QuestionOrder"]);
+                iQuestionNumber = Convert.ToInt16(m_Reader["QuestionOrder"]);
 
                 if ((m_arrSession[m_iSessionComponent] == "Chemistry") && (m_sTestType != "PCAT"))
 	            {
-        		    iTemp -= 40;
+        		    iQuestionNumber -= 40;
 	            }
                 else if ((m_arrSession[m_iSessionComponent] == "Organic Chemistry") && (m_sTestType != "PCAT"))
 	            {
-        		    iTemp -= 70;
+        		    iQuestionNumber -= 70;
 	            }
                 else if ((m_arrSession[m_iSessionComponent] == "Organic Chemistry") && (m_sTestType == "PCAT"))
 	            {
-        		    iTemp -= 30;
+        		    iQuestionNumber -= 30;
 	            }
             }
             catch
             {
             }
 
-            return iTemp;
+            return iQuestionNumber;
         }
 
         /// <summary>

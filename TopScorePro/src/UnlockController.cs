@@ -386,11 +386,11 @@ namespace TopScorePro
                 UnlockHelpButton.Activated += delegate {
                     // The help window runs as its own modal session and is closed and disposed
                     // once that session returns.
-                    UnlockHelpController uController = new UnlockHelpController();
-					NSApplication.SharedApplication.RunModalForWindow (uController.Window);
-					uController.Close();
-					uController.Dispose ();
-					uController = null;
+                    UnlockHelpController unlockHelpController = new UnlockHelpController();
+					NSApplication.SharedApplication.RunModalForWindow (unlockHelpController.Window);
+					unlockHelpController.Close();
+					unlockHelpController.Dispose ();
+					unlockHelpController = null;
                 };
                 InternetUnlockButton.Activated += delegate(object sender, EventArgs e) {
                     this.InternetUnlockButton_Click(sender, e);
