@@ -71,7 +71,7 @@ namespace TopScorePro
                     return cmd.ExecuteScalar();
                 }
             }
-            catch (SqliteException ex) { MessageBox.Show(ex.Message.ToString(), "CDatabase::GetValue"); return null; }
+            catch (SqliteException ex) { MessageBox.Show(ex.Message, "CDatabase::GetValue"); return null; }
         }
 
         public SqliteDataReader GetReader(string sSelect)
@@ -86,7 +86,7 @@ namespace TopScorePro
                     return cmd.ExecuteReader();
                 }
             }
-            catch (SqliteException ex) { MessageBox.Show(ex.Message.ToString(), "CDatabase::GetValue"); return null; }
+            catch (SqliteException ex) { MessageBox.Show(ex.Message, "CDatabase::GetValue"); return null; }
         }
 
         public bool ExecuteSQL(string sSQL)
@@ -107,7 +107,7 @@ namespace TopScorePro
                     }
                 }
             }
-            catch (SqliteException ex) { MessageBox.Show(ex.Message.ToString(), "CDatabase::ExecuteSQL"); return false; }
+            catch (SqliteException ex) { MessageBox.Show(ex.Message, "CDatabase::ExecuteSQL"); return false; }
         }
 
         public bool ExecuteSQL(string sSQL, params SqliteParameter[] parameters)
@@ -128,7 +128,7 @@ namespace TopScorePro
                     return cmd.ExecuteNonQuery() > 0;
                 }
             }
-            catch (SqliteException ex) { MessageBox.Show(ex.Message.ToString(), "CDatabase::ExecuteSQL"); return false; }
+            catch (SqliteException ex) { MessageBox.Show(ex.Message, "CDatabase::ExecuteSQL"); return false; }
         }
 
         #endregion

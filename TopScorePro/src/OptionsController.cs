@@ -50,9 +50,7 @@ namespace TopScorePro
 		/// </summary>
 		private void GetTimeAllottedFormatRight(string sTimeAllotted)
 		{
-			DateTime dtTimeAllotted;
-			dtTimeAllotted = DateTime.Parse(sTimeAllotted);
-			TimeTextBox.StringValue = dtTimeAllotted.ToString("H:mm");
+			TimeTextBox.StringValue = DateTime.Parse(sTimeAllotted).ToString("H:mm");
 		}
 
 		private void TestSelectedCombo_SelectedIndexChanged(object sender, EventArgs e)

@@ -101,7 +101,7 @@ namespace TopScorePro
 			RunReportButton.Activated += ((object sender, EventArgs e) => {
 				// The test number must fit in a short; a non-numeric title or no selection makes
 				// Convert throw.
-				ReportDialogController reportDialogController = new ReportDialogController ((int)Convert.ToInt16 (TestNumberCombo.TitleOfSelectedItem), TestSectionCombo.TitleOfSelectedItem);
+				ReportDialogController reportDialogController = new ReportDialogController (Convert.ToInt16 (TestNumberCombo.TitleOfSelectedItem), TestSectionCombo.TitleOfSelectedItem);
 				reportDialogController.Window.MakeKeyAndOrderFront (this);
 				// The report window stays open after this dialog's modal loop ends.
 				NSApplication.SharedApplication.StopModal ();

@@ -193,7 +193,7 @@ namespace TopScorePro
                 {
                     ReviewButton.Hidden = false;
                     m_sQuestionSQL = m_sAllQuestionSQL;
-                    GoToQuestionNumber((int)ReviewTableView.ClickedRow + 1);
+                    GoToQuestionNumber(ReviewTableView.ClickedRow + 1);
                 }
             };
 
@@ -259,7 +259,7 @@ namespace TopScorePro
                 {
                     // Seconds left, rebuilt from the time-of-day parts. For example, 00:45:00
                     // gives 2700.
-                    long lTimeRemaining = (long)(m_dtTestLength.Hour * 3600 + m_dtTestLength.Minute * 60 + m_dtTestLength.Second);
+                    long lTimeRemaining = m_dtTestLength.Hour * 3600 + m_dtTestLength.Minute * 60 + m_dtTestLength.Second;
                     // Questions per second for the whole section. For example, 40 questions in
                     // 3600 seconds gives about 0.0111.
                     double dRate = Convert.ToDouble(m_iTotalQuestions) / m_lTestLengthInSeconds;
@@ -693,11 +693,9 @@ namespace TopScorePro
                 string sSQL;
                 string sTimeStamp;
 
-                DateTime dateTemp = DateTime.Now;
-
                 // The timestamp uses a 12-hour clock with AM/PM and no seconds. Two scorings
                 // within the same minute get the same TimeStamp.
-                sTimeStamp = dateTemp.ToString("yyyy-MM-dd hh:mm tt");
+                sTimeStamp = DateTime.Now.ToString("yyyy-MM-dd hh:mm tt");
                 int iRawScore = 0;
                 int iTotal = 0;
                 int iWrong = 0;
