@@ -142,7 +142,7 @@ namespace TopScorePro
 
         public override void KeyUp(NSEvent e)
         {
-            HomeForm_KeyPress(null, e);
+            TestWindow_KeyPress(null, e);
         }
 
         #region Windows Form generated code
@@ -2390,7 +2390,7 @@ namespace TopScorePro
         /// Keyboard shortcuts, handled when the key is released. The letter keys choose the first
         /// enabled group holding that option.
         /// </summary>
-        private void HomeForm_KeyPress(object sender, NSEvent e)
+        private void TestWindow_KeyPress(object sender, NSEvent e)
         {
             try
             {
